@@ -166,6 +166,20 @@ namespace RoR2.Skills
 // The game's hooks (MonoMod's On.RoR2): a hook is handed orig, which runs the rest of the chain and the game's own method.
 namespace On.RoR2
 {
+    internal static class HookChain
+    {
+        // the last hook added runs first; wrap hands a hook the rest of the chain as its orig
+        internal static void Run<THook>(THook hooks, Action original, Func<THook, Action, Action> wrap) where THook : Delegate
+        {
+            Action chain = original;
+            foreach (THook hook in hooks?.GetInvocationList() ?? new Delegate[0])
+            {
+                chain = wrap(hook, chain);
+            }
+            chain();
+        }
+    }
+
     public static class BodyCatalog
     {
         public delegate void orig_Init();
@@ -174,16 +188,9 @@ namespace On.RoR2
 
         public static event hook_Init Init;
 
-        // the last hook added runs first
         internal static void Invoke(orig_Init original)
         {
-            orig_Init chain = original;
-            foreach (hook_Init hook in Init?.GetInvocationList() ?? new Delegate[0])
-            {
-                orig_Init rest = chain;
-                chain = () => hook(rest);
-            }
-            chain();
+            HookChain.Run(Init, new Action(original), (hook, rest) => () => hook(new orig_Init(rest)));
         }
     }
 
@@ -195,16 +202,9 @@ namespace On.RoR2
 
         public static event hook_Init Init;
 
-        // the last hook added runs first
         internal static void Invoke(orig_Init original)
         {
-            orig_Init chain = original;
-            foreach (hook_Init hook in Init?.GetInvocationList() ?? new Delegate[0])
-            {
-                orig_Init rest = chain;
-                chain = () => hook(rest);
-            }
-            chain();
+            HookChain.Run(Init, new Action(original), (hook, rest) => () => hook(new orig_Init(rest)));
         }
     }
 }
