@@ -92,13 +92,13 @@ namespace HuntressAlt
                 var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
 
                 var model = bodyPrefab.GetComponentInChildren<ModelSkinController>();
-                var skeletonTransform = model.gameObject;
+                var root = model.gameObject;
                 var skinDefInfo = new LoadoutAPI.SkinDefInfo
                 {
                     Icon = assetBundle.LoadAsset<Sprite>(@"Assets\SkinMods\Alt_To_Alt_Huntress\Icons\HuntressSkinDefIcon.png"),
                     Name = skinName,
                     NameToken = "ALRIVIA_SKIN_HUNTRESSSKINDEF_NAME",
-                    RootObject = skeletonTransform.gameObject,
+                    RootObject = root,
                     BaseSkins = new[]
                     {
                         model.skins[0],
@@ -121,8 +121,8 @@ namespace HuntressAlt
                 Array.Resize(ref model.skins, model.skins.Length + 1);
                 model.skins[model.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(skinDefInfo);
 
-                var field = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
-                field[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
             }
             catch (Exception e)
             {
@@ -142,13 +142,13 @@ namespace HuntressAlt
                 var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
 
                 var model = bodyPrefab.GetComponentInChildren<ModelSkinController>();
-                var skeletonTransform = model.gameObject;
+                var root = model.gameObject;
                 var skinDefInfo = new LoadoutAPI.SkinDefInfo
                 {
                     Icon = assetBundle.LoadAsset<Sprite>(@"Assets\SkinMods\Alt_To_Alt_Huntress\Icons\HuntressSkinDefMonsoonIcon.png"),
                     Name = skinName,
                     NameToken = "ALRIVIA_SKIN_HUNTRESSSKINDEFMONSOON_NAME",
-                    RootObject = skeletonTransform.gameObject,
+                    RootObject = root,
                     BaseSkins = new[]
                     {
                         model.skins[0],
@@ -172,8 +172,8 @@ namespace HuntressAlt
                 Array.Resize(ref model.skins, model.skins.Length + 1);
                 model.skins[model.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(skinDefInfo);
 
-                var field = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
-                field[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
             }
             catch (Exception e)
             {
@@ -193,13 +193,13 @@ namespace HuntressAlt
                 var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
 
                 var model = bodyPrefab.GetComponentInChildren<ModelSkinController>();
-                var skeletonTransform = model.gameObject;
+                var root = model.gameObject;
                 var skinDefInfo = new LoadoutAPI.SkinDefInfo
                 {
                     Icon = assetBundle.LoadAsset<Sprite>(@"Assets\SkinMods\Alt_To_Alt_Huntress\Icons\HuntressEyesSkinDefIcon.png"),
                     Name = skinName,
                     NameToken = "ALRIVIA_SKIN_HUNTRESSEYESSKINDEF_NAME",
-                    RootObject = skeletonTransform.gameObject,
+                    RootObject = root,
                     BaseSkins = new[]
                     {
                         model.skins[0],
@@ -222,8 +222,8 @@ namespace HuntressAlt
                 Array.Resize(ref model.skins, model.skins.Length + 1);
                 model.skins[model.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(skinDefInfo);
 
-                var field = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
-                field[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
             }
             catch (Exception e)
             {
@@ -243,13 +243,13 @@ namespace HuntressAlt
                 var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
 
                 var model = bodyPrefab.GetComponentInChildren<ModelSkinController>();
-                var skeletonTransform = model.gameObject;
+                var root = model.gameObject;
                 var skinDefInfo = new LoadoutAPI.SkinDefInfo
                 {
                     Icon = assetBundle.LoadAsset<Sprite>(@"Assets\SkinMods\Alt_To_Alt_Huntress\Icons\HuntressEyesSkinDefMonsoonIcon.png"),
                     Name = skinName,
                     NameToken = "ALRIVIA_SKIN_HUNTRESSEYESSKINDEFMONSOON_NAME",
-                    RootObject = skeletonTransform.gameObject,
+                    RootObject = root,
                     BaseSkins = new[]
                     {
                         model.skins[0],
@@ -273,8 +273,8 @@ namespace HuntressAlt
                 Array.Resize(ref model.skins, model.skins.Length + 1);
                 model.skins[model.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(skinDefInfo);
 
-                var field = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
-                field[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = model.skins;
             }
             catch (Exception e)
             {
