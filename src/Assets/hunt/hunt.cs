@@ -37,9 +37,9 @@ namespace hunt
 		private void AddSkin()
         {
             SurvivorDef survivorDef = SurvivorCatalog.GetSurvivorDef(SurvivorIndex.Huntress);
-            GameObject modelPrefab = survivorDef.bodyPrefab;
-            var renderers = modelPrefab.GetComponentsInChildren<Renderer>(true);
-            var skinController = modelPrefab.GetComponentInChildren<ModelSkinController>();
+            GameObject bodyPrefab = survivorDef.bodyPrefab;
+            var renderers = bodyPrefab.GetComponentsInChildren<Renderer>(true);
+            var skinController = bodyPrefab.GetComponentInChildren<ModelSkinController>();
             var root = skinController.gameObject;
             if (setVariation.Value == 1) //NoScarf New Helmet
             {
@@ -141,7 +141,7 @@ namespace hunt
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(snow_noscarf);
                 //UPDATE THE BODYCATALOG SKINS
                 var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
-                skinset[BodyCatalog.FindBodyIndex(modelPrefab)] = skinController.skins;
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
                 R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
             }
 
@@ -245,7 +245,7 @@ namespace hunt
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(default_snow_noscarf);
                 //UPDATE THE BODYCATALOG SKINS
                 var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
-                skinset[BodyCatalog.FindBodyIndex(modelPrefab)] = skinController.skins;
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
                 R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
             }
 
@@ -337,7 +337,7 @@ namespace hunt
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(snow_scarf);
                 //UPDATE THE BODYCATALOG SKINS
                 var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
-                skinset[BodyCatalog.FindBodyIndex(modelPrefab)] = skinController.skins;
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
                 R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
             }
 
@@ -429,7 +429,7 @@ namespace hunt
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(default_snow_scarf);
                 //UPDATE THE BODYCATALOG SKINS
                 var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
-                skinset[BodyCatalog.FindBodyIndex(modelPrefab)] = skinController.skins;
+                skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
                 R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
             }
         }
