@@ -68,7 +68,7 @@ namespace HuntressAlt
 
         private static void BodyCatalogInit(On.RoR2.BodyCatalog.orig_Init orig)
         {
-            orig.Invoke();
+            orig();
 
             if (setVariation.Value == 2)
             {

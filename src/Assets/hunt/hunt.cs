@@ -20,7 +20,7 @@ namespace hunt
 		public static ConfigEntry<int> setVariation { get; set; }
         private void Awake()
         {
-			setVariation = base.Config.Bind<int>("Set Variation", "Set Huntress Skin Variation", 1, "1) New Helmet No Scarf / 2) Default No Scarf / 3) New Helmet Scarf / 4) Default Scarf");
+			setVariation = Config.Bind<int>("Set Variation", "Set Huntress Skin Variation", 1, "1) New Helmet No Scarf / 2) Default No Scarf / 3) New Helmet Scarf / 4) Default Scarf");
             //LOAD BUNDLES
             using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("HuntressAlt.hunt_test"))
             {
@@ -140,9 +140,9 @@ namespace hunt
 				Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(snow_noscarf);
                 //UPDATE THE BODYCATALOG SKINS
-                var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
                 skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
-                R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
+                typeof(BodyCatalog).SetFieldValue("skins", skinset);
             }
 
 			if (setVariation.Value == 2) //NoScarf Default Helmet
@@ -244,9 +244,9 @@ namespace hunt
 				Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(default_snow_noscarf);
                 //UPDATE THE BODYCATALOG SKINS
-                var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
                 skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
-                R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
+                typeof(BodyCatalog).SetFieldValue("skins", skinset);
             }
 
 			if (setVariation.Value == 3) //Scarf New Helmet
@@ -336,9 +336,9 @@ namespace hunt
 				Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(snow_scarf);
                 //UPDATE THE BODYCATALOG SKINS
-                var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
                 skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
-                R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
+                typeof(BodyCatalog).SetFieldValue("skins", skinset);
             }
 
 			if (setVariation.Value == 4) //Scarf Default Helmet
@@ -428,9 +428,9 @@ namespace hunt
 				Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
 				skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(default_snow_scarf);
                 //UPDATE THE BODYCATALOG SKINS
-                var skinset = R2API.Utils.Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
+                var skinset = typeof(BodyCatalog).GetFieldValue<SkinDef[][]>("skins");
                 skinset[BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
-                R2API.Utils.Reflection.SetFieldValue(typeof(BodyCatalog), "skins", skinset);
+                typeof(BodyCatalog).SetFieldValue("skins", skinset);
             }
         }
 	}
